@@ -26,6 +26,7 @@ public class AlienManager : MonoBehaviour {
         while(!Tank.GameOver)
         {
             yield return new WaitForSeconds(delay);
+            if (Tank.GameOver) yield break;
             // Spawns at height 20 at random integer coordinates; the int Range leaves out 25, so x
             // and z fall within -25..24.
             Instantiate(Ovni, new Vector3(UnityEngine.Random.Range(-25, 25), 20, UnityEngine.Random.Range(-25, 25)), Quaternion.identity);
