@@ -114,7 +114,7 @@ namespace UnityEngine
         internal static void Triggers(HashSet<(Collider, Collider)> now)
         {
             foreach (var p in now.Where(p => !touching.Contains(p))) Touch(p.Item1, p.Item2, "OnTriggerEnter");
-            foreach (var p in touching.Where(p => !now.Contains(p) && p.Item1.gameObject.activeInHierarchy && p.Item2.gameObject.activeInHierarchy && p.Item1.gameObject && p.Item2.gameObject))
+            foreach (var p in touching.Where(p => !now.Contains(p) && p.Item1 && p.Item2 && p.Item1.gameObject.activeInHierarchy && p.Item2.gameObject.activeInHierarchy))
                 Touch(p.Item1, p.Item2, "OnTriggerExit");
             touching = now;
         }
@@ -229,14 +229,13 @@ namespace UnityEngine
     // A perspective camera on an 800 x 600 screen.
     public class Camera : Component
     {
-        public float fieldOfView = 60;
-        const float Width = 800, Height = 600;
+        const float FieldOfView = 60, Width = 800, Height = 600;
 
         public static Camera main => Engine.Active<Camera>().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera"));
 
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            float t = MathF.Tan(fieldOfView * MathF.PI / 360);
+            float t = MathF.Tan(FieldOfView * MathF.PI / 360);
             var d = new Vector3((pos.x / Width * 2 - 1) * t * Width / Height, (pos.y / Height * 2 - 1) * t, 1);
             return new Ray(transform.position, transform.rotation * d);
         }
