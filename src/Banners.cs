@@ -28,8 +28,8 @@ public class Banners : MonoBehaviour {
             // Waits 20 seconds before every banner, so the first one shows 20 seconds after Start.
             yield return new WaitForSeconds(20);
             // Rerolls until the pick differs from the last banner, so the same banner never plays
-            // twice in a row; with one banner this loop never ends.
-            while (random == lastBanner)
+            // twice in a row, unless there is only one banner.
+            while (random == lastBanner && BannerArray.Length > 1)
             {
                 random = Mathf.RoundToInt(Random.Range(0, BannerArray.Length));
                 yield return null;

@@ -380,5 +380,9 @@ public class JobTests
             Play("wait 2.1");
             Assert.False(banner.activeSelf);
         }
+
+        Level1(t => { NoSaucers(t); Banners b = All<Banners>()[0]; b.BannerArray = b.BannerArray.Take(1).ToArray(); });
+        Play("wait 20.1");
+        Assert.True(All<Banners>()[0].Banner.activeSelf);
     }
 }
