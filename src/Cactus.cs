@@ -24,11 +24,11 @@ public class Cactus : MonoBehaviour {
 		//explodeCactus
 		if(!other.gameObject.CompareTag("Ground"))//explode when collide with anything but the ground
 		{
-			foreach (GameObject cActus in CactusList)
+			foreach (GameObject piece in CactusList)
 			{
-				cActus.GetComponent<Rigidbody>().isKinematic = false;
+				piece.GetComponent<Rigidbody>().isKinematic = false;
 				// Tagged Object so the tank can collect the pieces.
-				cActus.tag = "Object";
+				piece.tag = "Object";
 			}
 			done = true;
 		}
