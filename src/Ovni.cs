@@ -93,7 +93,6 @@ public class Ovni : MonoBehaviour {
         MainPart.GetComponent<Renderer>().material.mainTexture = null;
         yield return new WaitForSeconds(0.2f);
         MainPart.GetComponent<Renderer>().material.mainTexture = MainTexture;
-        MainPart.GetComponent<Renderer>().material.mainTexture = MainTexture;
         Immune = false;
     }
 
